@@ -92,7 +92,7 @@ namespace LogManager
 					.Enrich.WithProperty(FpsApiKeyPropertyName, ConfigStorage.FpsConfig?.ApiKey)
 					.Enrich.WithProperty(FpsUserTokenPropertyName, ConfigStorage.FpsConfig?.UserToken)
 					.Enrich.WithProperty(FpsMachineTokenPropertyName, ConfigStorage.FpsConfig?.MachineToken)
-					.WriteTo.Http("https://logs.example").WriteTo.Sentry(o =>
+					.WriteTo.Http("https://logs.example", null).WriteTo.Sentry(o =>
 					{
 						o.Dsn = "https://00000000000000000000000000000000@sentry.example/1";
 						o.SendDefaultPii = true;
