@@ -43,11 +43,12 @@ namespace Tests
         public void TlsAndServiceOrderSettingsAreWritten()
         {
             const string tlsKey = @"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client";
-            var serviceKey = $@"SYSTEM\CurrentControlSet\Services\Test{Guid.NewGuid():N}";
+            var service = $"Test{Guid.NewGuid():N}";
+            var serviceKey = $@"SYSTEM\CurrentControlSet\Services\{service}";
             try
             {
                 OldTlcHelper.SetOldTlc();
-                PriorityRunHelper.SetPriority(serviceKey.Substring(serviceKey.LastIndexOf('\\') + 1));
+                PriorityRunHelper.SetPriority(service);
 
                 using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(tlsKey))
                 {
