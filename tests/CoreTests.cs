@@ -74,7 +74,8 @@ namespace Tests
             const string installUtilFolder = "Microsoft.NET/Framework/v4.0.30319";
             try
             {
-                CMD.Run($"echo ran > '{output}'");
+                // More output on both streams than a pipe holds must not block the command.
+                CMD.Run($"head -c 1000000 /dev/zero && head -c 1000000 /dev/zero >&2 && echo ran > '{output}'");
                 Assert.Equal("ran", File.ReadAllText(output).Trim());
 
                 // Under Mono the Windows folder is empty, so InstallUtil's path is relative to the working directory.

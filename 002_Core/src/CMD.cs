@@ -29,6 +29,8 @@ namespace Core
 
             using (var p = Process.Start(psi))
             {
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
                 p.StandardInput.WriteLine(command);
                 p.StandardInput.WriteLine(EXIT_COMMAND);
                 p.WaitForExit(120000);
