@@ -127,7 +127,8 @@ namespace Tests
             {
                 ["/iiko-fps/plugin/official/version"] = System.Text.Encoding.UTF8.GetBytes(" 1.2.3.4\r\n"),
                 ["/iiko-fps/version_control/official/version"] = System.Text.Encoding.UTF8.GetBytes("2.0.1\n"),
-                ["/iiko-fps/plugin/official/1.2.3.4.zip"] = zip
+                ["/iiko-fps/plugin/official/1.2.3.4.zip"] = zip,
+                ["/beta/version"] = System.Text.Encoding.UTF8.GetBytes("beta\n")
             };
             var server = $"http://127.0.0.1:{FreePort()}";
             var saved = Path.GetTempFileName();
@@ -145,9 +146,15 @@ namespace Tests
                 File.Delete(saved);
 
                 Assert.Equal(string.Empty, WebHelper.ReadWebVersionFile(new Uri(server + "/missing/version")));
+                Assert.Equal("beta", WebHelper.ReadWebVersionFile(new Uri(server + "/beta/version")));
+
+                Assert.ThrowsAny<Exception>(() => WebHelper.DownloadWebFile(server + "/missing.zip", saved));
+                Assert.False(File.Exists(saved));
             }
 
             Assert.ThrowsAny<Exception>(() => WebHelper.GetLastPluginVersion($"http://127.0.0.1:{FreePort()}"));
+            Assert.ThrowsAny<Exception>(() => WebHelper.DownloadWebFile($"http://127.0.0.1:{FreePort()}/1.zip", saved));
+            Assert.False(File.Exists(saved));
             Assert.Throws<ArgumentNullException>(() => WebHelper.GetLastServiceVersion(null));
 
             Assert.Equal("http://127.0.0.1:8080/iiko-fps/version_control/official/PluginUpdaterService.exe",

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using Core.Extensions;
 using RestSharp;
 
@@ -31,7 +32,7 @@ namespace Core.Helpers
             {
                 return Version.Parse(response.Content.Trim()).ToString();
             }
-            catch (OverflowException)
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException)
             {
                 return content;
             }
@@ -41,6 +42,7 @@ namespace Core.Helpers
 
         public static void DownloadWebFile(Uri url, string savePath)
         {
+            IRestResponse response;
             using (var writer = File.Create(savePath))
             {
                 var restClient = new RestClient(url.GetBaseUri());
@@ -53,8 +55,14 @@ namespace Core.Helpers
                     }
                 };
 
-                restClient.DownloadData(request);
+                response = restClient.Execute(request);
             }
+
+            if (response.IsSuccessful)
+                return;
+
+            File.Delete(savePath);
+            throw response.ErrorException ?? new WebException($"{(int) response.StatusCode} {response.StatusDescription}: {url}");
         }
 
         public static string GetUrlPluginReleaseZip(string server, string pluginVersion)
