@@ -9,8 +9,8 @@ namespace Core.Helpers
 {
     public static class OldTlcHelper
     {
-        private const string TLS_CLIENT_REGYSTRY_FOLDER = @"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client";
-        private const string DISABLED_BY_DEFaULT_REGISRTY_KEY = "DisabledByDefault";
+        private const string TLS_CLIENT_REGISTRY_FOLDER = @"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client";
+        private const string DISABLED_BY_DEFAULT_REGISTRY_KEY = "DisabledByDefault";
         private const int DISABLED_BY_DEFAULT_VALUE = 0;
 
         public static void SetOldTlc(ILogger logger = null)
@@ -20,9 +20,9 @@ namespace Core.Helpers
                 logger?.Info("TLS 1.2 Add");
                 using (var registryRoot = Microsoft.Win32.Registry.LocalMachine)
                 {
-                    using (var registryKey = registryRoot.CreateSubKey(TLS_CLIENT_REGYSTRY_FOLDER))
+                    using (var registryKey = registryRoot.CreateSubKey(TLS_CLIENT_REGISTRY_FOLDER))
                     {
-                        registryKey.SetValue(DISABLED_BY_DEFaULT_REGISRTY_KEY, DISABLED_BY_DEFAULT_VALUE, RegistryValueKind.DWord);
+                        registryKey.SetValue(DISABLED_BY_DEFAULT_REGISTRY_KEY, DISABLED_BY_DEFAULT_VALUE, RegistryValueKind.DWord);
                         registryKey.Flush();
                     }
 

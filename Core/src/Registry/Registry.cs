@@ -15,10 +15,10 @@ namespace Core.Registry
             object result;
             using (var registryRoot = Microsoft.Win32.Registry.LocalMachine)
             {
-                using (var registerKey = registryRoot.CreateSubKey(REGISTRY_VERSION_CONTROL_PATH))
+                using (var registryKey = registryRoot.CreateSubKey(REGISTRY_VERSION_CONTROL_PATH))
                 {
-                    result = registerKey.GetValue(key, value);
-                    registerKey.Flush();
+                    result = registryKey.GetValue(key, value);
+                    registryKey.Flush();
                 }
 
                 registryRoot.Flush();
@@ -33,10 +33,10 @@ namespace Core.Registry
         {
             using (var registryRoot = Microsoft.Win32.Registry.LocalMachine)
             {
-                using (var registerKey = registryRoot.CreateSubKey(REGISTRY_VERSION_CONTROL_PATH))
+                using (var registryKey = registryRoot.CreateSubKey(REGISTRY_VERSION_CONTROL_PATH))
                 {
-                    registerKey.SetValue(key, value, kind);
-                    registerKey.Flush();
+                    registryKey.SetValue(key, value, kind);
+                    registryKey.Flush();
                 }
 
                 registryRoot.Flush();
