@@ -30,7 +30,7 @@ namespace Core.Helpers
 
             try
             {
-                return Version.Parse(response.Content.Trim()).ToString();
+                return Version.Parse(content).ToString();
             }
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException)
             {
