@@ -66,7 +66,7 @@ namespace ConfigManager.Helpers
         /// </summary>
         /// <returns>Путь к каталогу</returns>
         public static string SearchIikoPluginsFolder() =>
-            PLUGIN_FOLDER_PATH_LIST.ToList().FirstOrDefault(Directory.Exists);
+            PLUGIN_FOLDER_PATH_LIST.FirstOrDefault(Directory.Exists);
 
         /// <summary>
         /// Список каталогов, где потенциально может быть установлен iiko

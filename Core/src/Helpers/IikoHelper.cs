@@ -12,7 +12,7 @@ namespace Core.Helpers
         private const string UsersFolderName = "Users";
 
         public static bool IsFrontRun =>
-            Process.GetProcesses().ToList().Any(i => i.ProcessName.Contains(IikoFrontProcessName));
+            Process.GetProcesses().Any(i => i.ProcessName.Contains(IikoFrontProcessName));
 
         public static string[] SearchIikoPluginsLogsFolders() =>
             Directory.GetDirectories(Path.Combine(Directory
