@@ -83,33 +83,33 @@ namespace LogManager
 			// whatever was configured up to that point, at least the file sink.
 			try
 			{
-				logger.Enrich.WithProperty(ProjectPropertyName, "iiko-fps")
-					.Enrich.WithProperty(SourcePropertyName, "updater")
-					.Enrich.WithProperty(ReleasePropertyName, "1.0.0.40543")
-					.Enrich.WithProperty(ReleaseTypePropertyName, "official")
+				logger.Enrich.WithProperty(ProjectPropertyName, BuildInfo.ProjectName)
+					.Enrich.WithProperty(SourcePropertyName, BuildInfo.SourceName)
+					.Enrich.WithProperty(ReleasePropertyName, BuildInfo.ReleaseVersion)
+					.Enrich.WithProperty(ReleaseTypePropertyName, BuildInfo.ReleaseType)
 					.Enrich.WithProperty(ModuleNamePropertyName, ModuleName)
 					.Enrich.WithProperty(FpsServerPropertyName, ConfigStorage.FpsConfig?.Server)
 					.Enrich.WithProperty(FpsApiKeyPropertyName, ConfigStorage.FpsConfig?.ApiKey)
 					.Enrich.WithProperty(FpsUserTokenPropertyName, ConfigStorage.FpsConfig?.UserToken)
 					.Enrich.WithProperty(FpsMachineTokenPropertyName, ConfigStorage.FpsConfig?.MachineToken)
-					.WriteTo.Http("https://logs.example", null).WriteTo.Sentry(o =>
+					.WriteTo.Http(BuildInfo.ElkUrl, null).WriteTo.Sentry(o =>
 					{
 						o.Dsn = "https://00000000000000000000000000000000@sentry.example/1";
 						o.SendDefaultPii = true;
 						o.StackTraceMode = Sentry.StackTraceMode.Enhanced;
 							
-						o.Environment = "official";
-						o.Release = "1.0.0.40543";
+						o.Environment = BuildInfo.ReleaseType;
+						o.Release = BuildInfo.ReleaseVersion;
 
 						// Only Error and above become breadcrumbs or events.
 						o.MinimumBreadcrumbLevel = LogEventLevel.Error;
 						o.MinimumEventLevel = LogEventLevel.Error;
 						
 						// These tags repeat the enrichment properties.
-						o.DefaultTags.Add(ProjectPropertyName, "iiko-fps");
-						o.DefaultTags.Add(SourcePropertyName, "updater");
-						o.DefaultTags.Add(ReleasePropertyName, "1.0.0.40543");
-						o.DefaultTags.Add(ReleaseTypePropertyName, "official");
+						o.DefaultTags.Add(ProjectPropertyName, BuildInfo.ProjectName);
+						o.DefaultTags.Add(SourcePropertyName, BuildInfo.SourceName);
+						o.DefaultTags.Add(ReleasePropertyName, BuildInfo.ReleaseVersion);
+						o.DefaultTags.Add(ReleaseTypePropertyName, BuildInfo.ReleaseType);
 						o.DefaultTags.Add(ModuleNamePropertyName, ModuleName);
 						o.DefaultTags.Add(FpsServerPropertyName, ConfigStorage.FpsConfig?.Server);
 						o.DefaultTags.Add(FpsApiKeyPropertyName, ConfigStorage.FpsConfig?.ApiKey);
